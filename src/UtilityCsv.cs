@@ -197,9 +197,9 @@ namespace Beltaro.FastSeller.Gerador
         }
         else
         {
-          // Close here does not stop the rest of this method. Configuration reading, object
-          // creation and the timer below still run after the form starts closing.
+          // Closing the login without connecting ends the program: nothing below runs.
           this.Close();
+          return;
         }
       }
 
@@ -234,6 +234,7 @@ namespace Beltaro.FastSeller.Gerador
         else
         {
           this.Close();
+          return;
         }
       }
 
@@ -243,7 +244,10 @@ namespace Beltaro.FastSeller.Gerador
         if (frmLogin.Ok)
           ConfigurarAmbiente(frmLogin);
         else
+        {
           Close();
+          return;
+        }
       }
       else
         ConfigurarAmbiente(frmLogin);
