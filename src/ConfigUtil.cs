@@ -94,8 +94,8 @@ namespace Beltaro.FastSeller.Gerador
             label.Location = new System.Drawing.Point(12, 15 + 30 * linha);
             label.Text = rotulo;
             var textBox = new System.Windows.Forms.TextBox();
-            textBox.Location = new System.Drawing.Point(180, 12 + 30 * linha);
-            textBox.Size = new System.Drawing.Size(300, 20);
+            textBox.Location = new System.Drawing.Point(200, 12 + 30 * linha);
+            textBox.Size = new System.Drawing.Size(285, 20);
             textBox.TabIndex = linha;
             this.Controls.Add(label);
             this.Controls.Add(textBox);
