@@ -6,7 +6,6 @@
 //
 // Usage: SqlServer <port> <user> <password> <data folder> [--load <database> <script.sql>]
 // --load creates the database anew from a T-SQL script whose batches are split on GO lines.
-using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;

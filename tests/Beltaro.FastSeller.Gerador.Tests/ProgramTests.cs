@@ -41,6 +41,7 @@ namespace Beltaro.FastSeller.Gerador.Tests
             Assert.True(read.InfoCon.AW);
             Assert.Equal("data source=x", read.InfoCon.ConnectionString);
             Assert.NotNull(read.InfoCon.objCon);
+            System.IO.File.Delete(Application.StartupPath + @"\BeltaroUtilities.cfg");
         }
 
         [Fact]
