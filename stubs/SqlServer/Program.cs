@@ -50,7 +50,7 @@ public static class Program
     class Session(NetworkStream stream)
     {
         SqliteConnection db;
-        int packetSize = 4096;
+        const int PacketSize = 4096;
 
         public void Run()
         {
@@ -94,16 +94,17 @@ public static class Program
 
         void Send(byte[] payload)
         {
+            var offset = 0;
             byte packet = 1;
-            for (var offset = 0; offset == 0 || offset < payload.Length; packet++)
+            bool last;
+            do
             {
-                var size = Math.Min(packetSize - 8, payload.Length - offset);
-                var last = offset + size >= payload.Length;
-                stream.Write([0x04, (byte)(last ? 1 : 0), (byte)((size + 8) >> 8), (byte)(size + 8), 0, 0, packet, 0]);
+                var size = Math.Min(PacketSize - 8, payload.Length - offset);
+                last = offset + size == payload.Length;
+                stream.Write([0x04, (byte)(last ? 1 : 0), (byte)((size + 8) >> 8), (byte)(size + 8), 0, 0, packet++, 0]);
                 stream.Write(payload, offset, size);
                 offset += size;
-                if (last) break;
-            }
+            } while (!last);
         }
 
         // VERSION, ENCRYPTION (not supported, so no TLS), INSTOPT, THREADID (empty), MARS.
@@ -156,7 +157,7 @@ public static class Program
             ack.Bytes(16, 0, 0, 0);
             reply.UShort(ack.Length);
             reply.Bytes(ack.ToArray());
-            reply.EnvChange(4, Tokens.BVarChar(packetSize.ToString()), Tokens.BVarChar(packetSize.ToString()));
+            reply.EnvChange(4, Tokens.BVarChar(PacketSize.ToString()), Tokens.BVarChar(PacketSize.ToString()));
             reply.Done(0xFD, 0x00, 0);
         }
 

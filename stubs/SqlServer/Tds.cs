@@ -108,8 +108,11 @@ class Result
     public List<object[]> Rows = [];
     public int Count = -1;
 
-    public static Result Of(string column, IEnumerable<string> values) =>
-        new() { Columns = [(column, 'S')], Rows = values.Select(v => new object[] { v }).ToList(), Count = values.Count() };
+    public static Result Of(string column, IEnumerable<string> values)
+    {
+        var rows = values.Select(v => new object[] { v }).ToList();
+        return new() { Columns = [(column, 'S')], Rows = rows, Count = rows.Count };
+    }
 
     // S string, 2/4/8 integer of that size, F float, D date and time.
     public static char TypeOf(string declared) => BaseType(declared) switch
