@@ -181,6 +181,12 @@ namespace Beltaro.FastSeller.Gerador
             textBoxServidor.Text = m_strServidor;
             textBoxUsuario.Text = m_strUsuario;
             textBoxSenha.Text = m_strSenha;
+            // The list only holds what it lists, so the preset database is added to be shown.
+            if (!string.IsNullOrEmpty(m_strBD))
+            {
+                cmbDatabase.Items.Add(m_strBD);
+                cmbDatabase.SelectedItem = m_strBD;
+            }
             checkBoxAW.Checked = m_blnAW;
             chkDadosCon.Checked = salvarDadosLogin;
         }

@@ -330,6 +330,11 @@ namespace Beltaro.FastSeller.Gerador
         // propagate unchanged.
         throw new Exception(ex.Message);
       }
+      finally
+      {
+        // Closing the connection also closes a reader left open by an error.
+        m_InfoConexao.objCon.Close();
+      }
 
       lblCodigoFilial.Visible = true;
       lblCodigoFilial.Text = codigoFilial;
@@ -445,8 +450,8 @@ namespace Beltaro.FastSeller.Gerador
         return;
       }
 
-      // The value is taken as is. Unlike the startup path, zero is not replaced with one hour
-      // here, and Timer.Interval throws on zero.
+      // The value is taken as is. ConfigModel turns a zero typed in the dialog into 60, so
+      // Timer.Interval never gets zero here.
       aTimer.Interval = 60000 * configUtil.TempoProcessamento;            
       aTimer.Enabled = true;
       arqLog.Info("Processo automático. Processo reiniciado. Configurações atualizadas.");
@@ -527,8 +532,8 @@ namespace Beltaro.FastSeller.Gerador
           return;
         }
         ConfigModel.CodigoFilial = codigoFilial;
-        // The interval is refreshed from the parameters on each run. As in the settings dialog,
-        // zero is not guarded here.
+        // The interval is refreshed from the parameters on each run. ConfigModel turns a stored
+        // zero into 60, so it is never zero here.
         aTimer.Interval = 60000 * ConfigModel.TempoProcessamento;
         arqLog.Info("Processo automático. Gerando dados de estoque.");
         var stockTable = SqlUtil.ExecStoredProcedure(m_InfoConexao.ConnectionString, ConfigModel);
@@ -545,11 +550,16 @@ namespace Beltaro.FastSeller.Gerador
           apiRetornoModel = JsonConvert.DeserializeObject<ApiRetornoModel>(jsonReturn);
           arqLog.Info($"Processo automático. Json de retorno após upload do arquivo:\n{jsonReturn}");
           // The file is moved to SentFiles only when the reply has a clientId. Otherwise it stays
-          // in PendignFiles, yet the success message below is still logged.
+          // in PendignFiles and the success message below is not logged.
           if (!string.IsNullOrEmpty(apiRetornoModel.clientId))
           {
             File.Move(fileNameCSV, fileNameCSV.Replace("PendignFiles", "SentFiles"));
             arqLog.Info($"Processo automático. O arquivo .csv de estoque foi movido para o diretório:{"SentFiles"}.");
+          }
+          else
+          {
+            aTimer.Enabled = true;
+            return;
           }
         }
         else

@@ -52,6 +52,20 @@ namespace Beltaro.FastSeller.Gerador.Tests
         }
 
         [Fact]
+        public void LoginBD_FilledFromTheSavedLogin_ConnectsToItsDatabase()
+        {
+            using (var login = new LoginBD { Servidor = Login.Servidor, BD = "LOJA", Usuario = "sa", Senha = "Senha123" })
+            {
+                login.Show();
+                login.Controls.OfType<System.Windows.Forms.Button>().Single().PerformClick();
+
+                Assert.True(login.Ok);
+                Assert.Equal("LOJA", login.BD);
+                Assert.Contains("Initial Catalog=LOJA", login.ConnectionString);
+            }
+        }
+
+        [Fact]
         public void Scripts_RunTwice_ThenParametersAreSavedAndReadBack()
         {
             for (var i = 0; i < 2; i++)
