@@ -181,7 +181,7 @@ namespace Beltaro.FastSeller.Gerador
             textBoxServidor.Text = m_strServidor;
             textBoxUsuario.Text = m_strUsuario;
             textBoxSenha.Text = m_strSenha;
-            // The list only holds what it lists, so the preset database is added to be shown.
+            // A drop-down list shows only its own items, so the preset database is added to it.
             if (!string.IsNullOrEmpty(m_strBD))
             {
                 cmbDatabase.Items.Add(m_strBD);
