@@ -54,7 +54,7 @@ namespace Beltaro.FastSeller.Gerador.Tests
         [Fact]
         public void LoginBD_FilledFromTheSavedLogin_ConnectsToItsDatabase()
         {
-            using (var login = new LoginBD { Servidor = Login.Servidor, BD = "LOJA", Usuario = "sa", Senha = "Senha123" })
+            using (var login = new LoginBD { Servidor = Login.Servidor, BD = Login.BD, Usuario = Login.Usuario, Senha = Login.Senha })
             {
                 login.Show();
                 login.Controls.OfType<System.Windows.Forms.Button>().Single().PerformClick();
