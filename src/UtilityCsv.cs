@@ -59,8 +59,8 @@ namespace Beltaro.FastSeller.Gerador
       public void Ler()
       {
         // A missing file returns at once, leaving every field at its default: null strings, false
-        // flags and a null objCon. Form1_Load uses that null objCon to tell that there is no saved
-        // login.
+        // flags and a null objCon. UtilityCsv_Load uses that null objCon to tell that there is no
+        // saved login.
         var AplPath = Application.StartupPath + @"\BeltaroUtilities.cfg";
         if (!File.Exists(AplPath))
           return;
@@ -174,7 +174,7 @@ namespace Beltaro.FastSeller.Gerador
       formLeft = Left;
     }
 
-    private void Form1_Load(object sender, EventArgs e)
+    private void UtilityCsv_Load(object sender, EventArgs e)
     {
       bool Ok = false;
 
@@ -268,12 +268,12 @@ namespace Beltaro.FastSeller.Gerador
 
     private void CriarDiretorios()
     {
-      string pathPedingFiles = Application.StartupPath + @"\StockCsvFiles\PendignFiles";
+      string pathPendingFiles = Application.StartupPath + @"\StockCsvFiles\PendignFiles";
       string pathSentFiles = Application.StartupPath + @"\StockCsvFiles\SentFiles";
       string pathLog = Application.StartupPath + @"\Logs";
 
-      if (!Directory.Exists(pathPedingFiles))
-        Directory.CreateDirectory(pathPedingFiles);
+      if (!Directory.Exists(pathPendingFiles))
+        Directory.CreateDirectory(pathPendingFiles);
 
       if (!Directory.Exists(pathSentFiles))
         Directory.CreateDirectory(pathSentFiles);
@@ -435,7 +435,7 @@ namespace Beltaro.FastSeller.Gerador
         m_ConfigFile.Gravar();
     }
     
-    private void buttonCCert_Click(object sender, EventArgs e)
+    private void btnConfiguracoes_Click(object sender, EventArgs e)
     {
       // The timer is paused while the dialog is open so a scheduled upload cannot run against
       // parameters being edited.
@@ -496,7 +496,7 @@ namespace Beltaro.FastSeller.Gerador
       this.notifyIcon.Visible = false;
     }
 
-    private void UtilityCsv_Resize_1(object sender, EventArgs e)
+    private void UtilityCsv_Resize(object sender, EventArgs e)
     {
       if (this.WindowState == FormWindowState.Minimized)
       {
@@ -546,7 +546,7 @@ namespace Beltaro.FastSeller.Gerador
           arqLog.Info("Processo automático. Gerando arquivo .csv com dados de estoque.");
           GerarCsvFiles(stockTable, fileNameCSV);
           arqLog.Info("Processo automático. Fazendo upload de arquivo para a API.");
-          var jsonReturn = ApiUtil.PostAsync(ConfigModel.UrlApi, fileNameCSV, ConfigModel.SecretKey);
+          var jsonReturn = ApiUtil.Post(ConfigModel.UrlApi, fileNameCSV, ConfigModel.SecretKey);
           apiRetornoModel = JsonConvert.DeserializeObject<ApiRetornoModel>(jsonReturn);
           arqLog.Info($"Processo automático. Json de retorno após upload do arquivo:\n{jsonReturn}");
           // The file is moved to SentFiles only when the reply has a clientId. Otherwise it stays
@@ -590,7 +590,7 @@ namespace Beltaro.FastSeller.Gerador
       aTimer.Enabled = false;
       string msg = "";
 
-      string pathPedingFiles = Application.StartupPath + @"\StockCsvFiles\PendignFiles";
+      string pathPendingFiles = Application.StartupPath + @"\StockCsvFiles\PendignFiles";
       string fileNameCSV = string.Empty;
       try
       {
@@ -609,8 +609,8 @@ namespace Beltaro.FastSeller.Gerador
         // here.
         var stockTable = SqlUtil.ExecStoredProcedure(m_InfoConexao.ConnectionString, ConfigModel);                
         
-        if (!Directory.Exists(pathPedingFiles))
-          Directory.CreateDirectory(pathPedingFiles);
+        if (!Directory.Exists(pathPendingFiles))
+          Directory.CreateDirectory(pathPendingFiles);
 
         fileNameCSV = Application.StartupPath + @"\StockCsvFiles\PendignFiles" + $@"\{(string.IsNullOrEmpty(ConfigModel.NomeLojaPortal) ? "File" : ConfigModel.NomeLojaPortal)}-{(string.IsNullOrEmpty(ConfigModel.CodigoFilialPortal) ? "Stock_price" : ConfigModel.CodigoFilialPortal)}-{DateTime.Now.ToString("yyyy'-'MM'-'dd'-'HH'-'mm'-'ss")}.csv";
 
@@ -645,7 +645,7 @@ namespace Beltaro.FastSeller.Gerador
     private System.ComponentModel.IContainer components = null;
     private System.Windows.Forms.Label lblCodigoFilial;
     private System.Windows.Forms.Label lblCodigoFilialText;
-    private System.Windows.Forms.Button buttonCCert;
+    private System.Windows.Forms.Button btnConfiguracoes;
     private System.Windows.Forms.NotifyIcon notifyIcon;
     private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
     private System.Windows.Forms.ToolStripMenuItem executeToolStripMenuItem;
@@ -668,7 +668,7 @@ namespace Beltaro.FastSeller.Gerador
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UtilityCsv));
       this.lblCodigoFilial = new System.Windows.Forms.Label();
       this.lblCodigoFilialText = new System.Windows.Forms.Label();
-      this.buttonCCert = new System.Windows.Forms.Button();
+      this.btnConfiguracoes = new System.Windows.Forms.Button();
       this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
       this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
       this.executeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -700,17 +700,17 @@ namespace Beltaro.FastSeller.Gerador
       this.lblCodigoFilialText.Text = "Codigo Filial BeltaroPOS:";
       this.lblCodigoFilialText.Visible = false;
       // 
-      // buttonCCert
+      // btnConfiguracoes
       // 
-      this.buttonCCert.BackColor = System.Drawing.Color.DarkOrange;
-      this.buttonCCert.Font = new System.Drawing.Font("Dosis", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-      this.buttonCCert.Location = new System.Drawing.Point(279, 6);
-      this.buttonCCert.Name = "buttonCCert";
-      this.buttonCCert.Size = new System.Drawing.Size(117, 35);
-      this.buttonCCert.TabIndex = 9;
-      this.buttonCCert.Text = "Configurações";
-      this.buttonCCert.UseVisualStyleBackColor = false;
-      this.buttonCCert.Click += new System.EventHandler(this.buttonCCert_Click);
+      this.btnConfiguracoes.BackColor = System.Drawing.Color.DarkOrange;
+      this.btnConfiguracoes.Font = new System.Drawing.Font("Dosis", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+      this.btnConfiguracoes.Location = new System.Drawing.Point(279, 6);
+      this.btnConfiguracoes.Name = "btnConfiguracoes";
+      this.btnConfiguracoes.Size = new System.Drawing.Size(117, 35);
+      this.btnConfiguracoes.TabIndex = 9;
+      this.btnConfiguracoes.Text = "Configurações";
+      this.btnConfiguracoes.UseVisualStyleBackColor = false;
+      this.btnConfiguracoes.Click += new System.EventHandler(this.btnConfiguracoes_Click);
       // 
       // notifyIcon
       // 
@@ -773,7 +773,7 @@ namespace Beltaro.FastSeller.Gerador
       this.ClientSize = new System.Drawing.Size(399, 237);
       this.Controls.Add(this.lblProcesso);
       this.Controls.Add(this.btnGerarRegistros);
-      this.Controls.Add(this.buttonCCert);
+      this.Controls.Add(this.btnConfiguracoes);
       this.Controls.Add(this.lblCodigoFilialText);
       this.Controls.Add(this.lblCodigoFilial);
       this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -781,8 +781,8 @@ namespace Beltaro.FastSeller.Gerador
       this.Name = "UtilityCsv";
       this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
       this.Text = "Fast Seller - Gerador";
-      this.Load += new System.EventHandler(this.Form1_Load);
-      this.Resize += new System.EventHandler(this.UtilityCsv_Resize_1);
+      this.Load += new System.EventHandler(this.UtilityCsv_Load);
+      this.Resize += new System.EventHandler(this.UtilityCsv_Resize);
       this.contextMenuStrip1.ResumeLayout(false);
       this.ResumeLayout(false);
       this.PerformLayout();

@@ -8,9 +8,9 @@ namespace Beltaro.FastSeller.Gerador.Util
     {
         #region Métodos Públicos
         /// <summary>
-        /// Despite the name this blocks until the upload finishes, by reading Result on the task.
+        /// Blocks until the upload finishes, by reading Result on the task.
         /// </summary>
-        public static string PostAsync(string baseUrl, string filename, string auth)
+        public static string Post(string baseUrl, string filename, string auth)
         {
             var result = "";
 

@@ -105,17 +105,17 @@ namespace Beltaro.FastSeller.Gerador.Tests
         }
 
         [Fact]
-        public void PostAsync_UploadsTheStockCsvAndRefusesAnUnknownKey()
+        public void Post_UploadsTheStockCsvAndRefusesAnUnknownKey()
         {
             SqlUtil.ExecuteScripts(ConnectionString, Resources.CREATE_LX_FAST_SELLER_GERA_CSV_ESTOQUE);
             var arquivo = Path.Combine(Path.GetTempPath(), "Loja-01-teste.csv");
             SqlUtil.ExecStoredProcedure(ConnectionString, Parametros(3)).ToCSV(arquivo);
 
-            var json = ApiUtil.PostAsync(UrlApi, arquivo, "chave-teste");
+            var json = ApiUtil.Post(UrlApi, arquivo, "chave-teste");
 
             Assert.Equal("cliente-teste", JsonConvert.DeserializeObject<ApiRetornoModel>(json).clientId);
             Assert.Contains("\"lines\":4", json);
-            Assert.ThrowsAny<Exception>(() => ApiUtil.PostAsync(UrlApi, arquivo, "chave-errada"));
+            Assert.ThrowsAny<Exception>(() => ApiUtil.Post(UrlApi, arquivo, "chave-errada"));
             File.Delete(arquivo);
         }
     }
