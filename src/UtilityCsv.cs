@@ -75,8 +75,7 @@ namespace Beltaro.FastSeller.Gerador
 
         CertSubject = ObterConteudoCampo(cstCertSubject, sConteudo);
         CodigoFilial = ObterConteudoCampo(cstCodigoFilial, sConteudo);
-        string sCertDb = "";
-        sCertDb = ObterConteudoCampo(cstCertDb, sConteudo);
+        string sCertDb = ObterConteudoCampo(cstCertDb, sConteudo);
         CertDb = sCertDb.ToLower() == "true";
 
         string DataIniBXConfig = ObterConteudoCampo(cstDataIniBX, sConteudo);
@@ -287,13 +286,10 @@ namespace Beltaro.FastSeller.Gerador
     /// </summary>
     private int CriarObjetosDb()
     {
-      string script = string.Empty;
-
-      script = Resources.CREATE_LX_CONFIG_INTEGRACAO_FAST_SELLER.ToString();
+      string script = Resources.CREATE_LX_CONFIG_INTEGRACAO_FAST_SELLER;
       SqlUtil.ExecuteScripts(m_InfoConexao.ConnectionString, script);
 
-      script = "";
-      script = Resources.CREATE_LX_FAST_SELLER_GERA_CSV_ESTOQUE.ToString();
+      script = Resources.CREATE_LX_FAST_SELLER_GERA_CSV_ESTOQUE;
       SqlUtil.ExecuteScripts(m_InfoConexao.ConnectionString, script);
 
       return 1;
@@ -307,11 +303,9 @@ namespace Beltaro.FastSeller.Gerador
       {
         lblCodigoFilial.Text = "";
 
-        string nomeColuna = string.Empty;
-
         // Takes the branch code of the most recent sale. An empty table leaves codigoFilial
         // unchanged, which is null on the first run.
-        var cmd = new SqlCommand(String.Format($"SELECT TOP 1 CODIGO_FILIAL FROM LOJA_VENDA ORDER BY DATA_VENDA DESC"), m_InfoConexao.objCon);
+        var cmd = new SqlCommand("SELECT TOP 1 CODIGO_FILIAL FROM LOJA_VENDA ORDER BY DATA_VENDA DESC", m_InfoConexao.objCon);
         if (m_InfoConexao.objCon.State != System.Data.ConnectionState.Open)
           m_InfoConexao.objCon.Open();
 
@@ -464,13 +458,12 @@ namespace Beltaro.FastSeller.Gerador
     private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
     {
       // Define o horário final como 22h
-      var startTime = new TimeSpan(09, 0, 0);
-      var endTime = new TimeSpan(22, 0, 00);
+      var startTime = new TimeSpan(9, 0, 0);
+      var endTime = new TimeSpan(22, 0, 0);
 
       var timeBetweenresult = DateTimeExtension.TimeBetween(DateTime.Now, startTime, endTime);
       if (timeBetweenresult)
       {
-        var arqLog = new ArqLog();
         arqLog.Info("Processo automático. Processo iniciado.");
 
         SendStockFileToApi();
@@ -554,7 +547,7 @@ namespace Beltaro.FastSeller.Gerador
           if (!string.IsNullOrEmpty(apiRetornoModel.clientId))
           {
             File.Move(fileNameCSV, fileNameCSV.Replace("PendignFiles", "SentFiles"));
-            arqLog.Info($"Processo automático. O arquivo .csv de estoque foi movido para o diretório:{"SentFiles"}.");
+            arqLog.Info("Processo automático. O arquivo .csv de estoque foi movido para o diretório:SentFiles.");
           }
           else
           {
@@ -612,7 +605,7 @@ namespace Beltaro.FastSeller.Gerador
         if (!Directory.Exists(pathPendingFiles))
           Directory.CreateDirectory(pathPendingFiles);
 
-        fileNameCSV = Application.StartupPath + @"\StockCsvFiles\PendignFiles" + $@"\{(string.IsNullOrEmpty(ConfigModel.NomeLojaPortal) ? "File" : ConfigModel.NomeLojaPortal)}-{(string.IsNullOrEmpty(ConfigModel.CodigoFilialPortal) ? "Stock_price" : ConfigModel.CodigoFilialPortal)}-{DateTime.Now.ToString("yyyy'-'MM'-'dd'-'HH'-'mm'-'ss")}.csv";
+        fileNameCSV = pathPendingFiles + $@"\{(string.IsNullOrEmpty(ConfigModel.NomeLojaPortal) ? "File" : ConfigModel.NomeLojaPortal)}-{(string.IsNullOrEmpty(ConfigModel.CodigoFilialPortal) ? "Stock_price" : ConfigModel.CodigoFilialPortal)}-{DateTime.Now.ToString("yyyy'-'MM'-'dd'-'HH'-'mm'-'ss")}.csv";
 
         lblProcesso.Text = "Gerando arquivo de estoque.Aguarde...";
         Application.DoEvents();

@@ -50,7 +50,7 @@ namespace Beltaro.FastSeller.Gerador.Util
             {
                 if (e != null)
                 {
-                    var message = e.Message.Replace("An error occurred while executing the command definition.", "").Replace("See the inner exception for details.", "").TrimEnd(); ;
+                    var message = e.Message.Replace("An error occurred while executing the command definition.", "").Replace("See the inner exception for details.", "").TrimEnd();
                     if (!string.IsNullOrEmpty(message))
                     {
                         messages.Add(message);
